@@ -134,7 +134,7 @@ namespace 棒材カット案内人
 
         public static int Cut_Width { get; set; }                           // 棒材カット幅　棒材の刃の厚さ
 
-        public static System.Collections.Generic.List<WaBou> WariateBous { get; set; }                 // 棒材の割り当て
+        public static System.Collections.Generic.List<WaBou> WariateBous { get; set; } = new System.Collections.Generic.List<WaBou>();                 // 棒材の割り当て
 
         public static bool Kataban { get; set; }                           // 型番表記
 
