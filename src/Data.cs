@@ -257,7 +257,7 @@ namespace 棒材カット案内人
                 WaBou other = this.ShalloCopy();
                 if (other.WIDs != null)
                 {
-                    WIDs = new System.Collections.Generic.List<int>(other.WIDs);
+                    other.WIDs = new System.Collections.Generic.List<int>(WIDs);
                 }
                 return other;
             }

@@ -56,14 +56,14 @@ namespace 棒材カット案内人
             string str;
 
             //// フォントを作成
-            Font fnt = new Font("MS UI Gothic", 12);
-            Font fnt2 = new Font("MS UI Gothic", 10);
-            Font fnt3 = new Font("MS UI Gothic", 14);
-            Font fnt5 = new Font("MS P ゴシック", 18);
+            using Font fnt = new Font("MS UI Gothic", 12);
+            using Font fnt2 = new Font("MS UI Gothic", 10);
+            using Font fnt3 = new Font("MS UI Gothic", 14);
+            using Font fnt5 = new Font("MS P ゴシック", 18);
 
             //// Penオブジェクト
-            Pen pen1 = new Pen(Color.Black, 1);
-            Pen pen2 = new Pen(Color.Black, 3);
+            using Pen pen1 = new Pen(Color.Black, 1);
+            using Pen pen2 = new Pen(Color.Black, 3);
 
             // 用紙選択長の幅を取得
             int Paper_Height;  // 用紙選択長の幅を取得

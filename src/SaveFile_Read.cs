@@ -79,7 +79,7 @@ namespace 棒材カット案内人
             //
             if (this.atxt != "棒材サイズ")
             {
-                Sname = this.atxt;
+                Sname = str.Split(',')[0].Trim('"');   // 数字だけのタイトルもParse_Lineで消えないように
                 str = srd.ReadLine();
                 Parse_Line();
             }

@@ -65,6 +65,12 @@ namespace 棒材カット案内人
             Nyuryoku(f.BuhinGrid, 4, "D", "1500", "2");
             Assert.Empty(MainD.WariateBous);
             f.Close();
+
+            // 深いコピーはリストを共有しない
+            MainD.WaBou a = new MainD.WaBou { WIDs = new System.Collections.Generic.List<int> { 0 } };
+            MainD.WaBou b = a.ShalloCopy();
+            a.DeepCopy().WIDs.Add(1);
+            Assert.Single(b.WIDs);
         }
 
         [Fact]
