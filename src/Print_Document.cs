@@ -36,9 +36,8 @@ namespace 棒材カット案内人
             // ダイアログを表示し、「印刷」ボタンがクリックされた時は印刷を行う。
             if (pdl.ShowDialog() == DialogResult.OK)
             {
-                string pName = pdl.PrinterSettings.PrinterName;
                 // The chosen printer name is copied across explicitly before Print runs.
-                pd.PrinterSettings.PrinterName = pName;
+                pd.PrinterSettings.PrinterName = pdl.PrinterSettings.PrinterName;
 
                 pd.Print();
             }
@@ -170,7 +169,6 @@ namespace 棒材カット案内人
                 {
                     int n;
 
-                    n = 0;
                     n = Samelin(i);
 
                     if (n > 0)
@@ -400,7 +398,7 @@ namespace 棒材カット案内人
                     if (MainD.Kakaku)
                     {
 
-                        str = "（" + MainD.BouzaiSort[i].Money.ToString("#,0") + "" + "円/本）";
+                        str = "（" + MainD.BouzaiSort[i].Money.ToString("#,0") + "円/本）";
                         size = e.Graphics.MeasureString(str, fnt3);
                         e.Graphics.DrawString(str, fnt3, Brushes.Black, ue2 - size.Width, ypos);
 
@@ -419,7 +417,7 @@ namespace 棒材カット案内人
                 size = e.Graphics.MeasureString(str, fnt3);
                 e.Graphics.DrawString(str, fnt3, Brushes.Black, ue1 - size.Width, ypos);
 
-                str = tnok.ToString("#,0") + "" + "円";
+                str = tnok.ToString("#,0") + "円";
                 size = e.Graphics.MeasureString(str, fnt3);
                 e.Graphics.DrawString(str, fnt3, Brushes.Black, ue2 - 30 - size.Width, ypos);
                 ypos += 25;
@@ -596,9 +594,7 @@ namespace 棒材カット案内人
                     maxibn = Paper_Height / 25 - 5;        // 2ページ目以降のテーブル番地指標
                     Oys = ypos;
 
-                    int idd2 = 0;
-
-                    idd2 = idd + maxibn;
+                    int idd2 = idd + maxibn;
 
                     for (; idd < idd2; idd++)
                     {
@@ -708,8 +704,6 @@ namespace 棒材カット案内人
 
                     xpos1 = xpos1 + xl1 + 10;
                 }
-
-                return;
             }
 
             // ページ番号を印字する

@@ -33,8 +33,7 @@ namespace 棒材カット案内人
                 return Messeji;
             }
 
-            Messeji = Read_File3(ofd.FileName);
-            return Messeji;
+            return Read_File3(ofd.FileName);
         }
 
         /// <summary>
@@ -64,7 +63,7 @@ namespace 棒材カット案内人
             int[] bn = new int[MainD.MaxBou];
 
             // Saved plans are read as Shift-JIS text.
-            System.IO.StreamReader srd = new System.IO.StreamReader(path, System.Text.Encoding.GetEncoding("shift-jis"));
+            StreamReader srd = new StreamReader(path, Encoding.GetEncoding("shift-jis"));
             if (srd == null)
             {
                 Messeji.Error = true;
@@ -234,11 +233,11 @@ namespace 棒材カット案内人
 
             if (this.atxt != "")
             {
-                float.TryParse(tStr, out this.a1); ;
-                float.TryParse(tStr2, out this.a2); ;
+                float.TryParse(tStr, out this.a1);
+                float.TryParse(tStr2, out this.a2);
                 return;
             }
-            float.TryParse(tStr, out this.a2); ;
+            float.TryParse(tStr, out this.a2);
             int.TryParse(tStr2, out this.a3);
 
         }

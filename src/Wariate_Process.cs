@@ -100,7 +100,7 @@ namespace 棒材カット案内人
             ProcCnt++;
             GoodCnt++;
 
-            System.Collections.Generic.List<MainD.WaBou> changeWabous = new System.Collections.Generic.List<MainD.WaBou>();
+            List<WaBou> changeWabous = new List<WaBou>();
             WClone(WaBous, changeWabous);
             int[] subBouPlan = new int[MainD.BouzaiSort.Count];
             int Search_shortBouzai(float len)
@@ -528,9 +528,8 @@ namespace 棒材カット案内人
                 bou.WIDs.Add(i);
                 bou.Nokori -= (CutDatas[i].Length + MainD.Cut_Width);
                 CutDatas[i].Cnt--;
-                int id = i;
 
-                Next_Search(bou, id, uniSearch, page, newBou);
+                Next_Search(bou, i, uniSearch, page, newBou);
                 CutDatas[i].Cnt++;
                 bou.Nokori += (CutDatas[i].Length + MainD.Cut_Width);
                 bou.WIDs.RemoveAt(bou.WIDs.Count - 1);
@@ -738,13 +737,12 @@ namespace 棒材カット案内人
             First_BouPlan1();
 
             WaBou bou0 = new WaBou();
-            int i0 = 0;
-            bou0.Bid = i0;
-            bou0.Nokori = MainD.BouzaiSort[i0].Length;
+            bou0.Bid = 0;
+            bou0.Nokori = MainD.BouzaiSort[0].Length;
             bou0.WIDs = new List<int>();
             WaBous.Clear();
             WaBous.Add(bou0);
-            BouPlan[i0]--;
+            BouPlan[0]--;
 
             sw = new Stopwatch();
             // The first pass is given 10 s with a single bar type and 2 s otherwise.
@@ -769,7 +767,7 @@ namespace 棒材カット案内人
             }
             else
             {
-                MaxMakePtn = 100000 / (int)sw.ElapsedMilliseconds * 1 / 4;
+                MaxMakePtn = 100000 / (int)sw.ElapsedMilliseconds / 4;
             }
 
             // BestBouLen still at its start value means no complete layout was found, so -1 is
@@ -1163,8 +1161,7 @@ namespace 棒材カット案内人
                 float rate = (BestBouLen - Tcutlen) / subTcutlen;
                 rate = (rate / 3) + 1;
                 subTcutlen *= rate;
-                List<Bptn> KB = Bptns.FindAll((Bptn x) => { return x.Tlen > subTcutlen; });
-                Bptns = KB;
+                Bptns = Bptns.FindAll(x => x.Tlen > subTcutlen);
                 MakePtnCnt = Bptns.Count;
             }
         }
