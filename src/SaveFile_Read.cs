@@ -33,7 +33,7 @@ namespace 棒材カット案内人
                 return Messeji;
             }
 
-            return Read_File3(ofd.FileName);
+            return Read_File(ofd.FileName);
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace 棒材カット案内人
             return Messeji;
         }
 
-        public MainD.ClassMessage Read_File3(string path)
+        public MainD.ClassMessage Read_File(string path)
         {
 
             MainD.ClassMessage Messeji = new MainD.ClassMessage();

@@ -455,7 +455,7 @@ namespace 棒材カット案内人
             int[] NokoriCnt;
             float MinNokori;
 
-            void getNext2(float nokori, int startID)
+            void Get_MinNokori(float nokori, int startID)
             {
                 NokoriCnt = new int[CutDatas.Count];
                 for (int j = startID; j < CutDatas.Count; j++)
@@ -476,9 +476,9 @@ namespace 棒材カット案内人
                 MinNokori = nokori;
             }
 
-            getNext2(Nokori, LastId);
+            Get_MinNokori(Nokori, LastId);
             float LastNokori = MinNokori;
-            getNext2(Nokori, id);
+            Get_MinNokori(Nokori, id);
             // A later start index is tried only if its greedy fill leaves no more waste than the
             // previous accepted index, which prunes equivalent branches.
             if (MinNokori <= LastNokori)
@@ -1022,9 +1022,9 @@ namespace 棒材カット案内人
 
                 if (level < BL.Length - 1)
                 {
-                    // The lower bound from cant2 is the number of this bar type needed for pieces
+                    // The lower bound from MinBouCnt is the number of this bar type needed for pieces
                     // too long for the next bar type.
-                    for (int j = cant2(level, Ptn); j <= cnt1; j++)
+                    for (int j = MinBouCnt(level, Ptn); j <= cnt1; j++)
                     {
                         Len = Olen;
                         money = OMoney;
@@ -1082,7 +1082,7 @@ namespace 棒材カット案内人
                 }
             }
 
-            int cant2(int level, int[] Ptn)
+            int MinBouCnt(int level, int[] Ptn)
             {
                 int cnt = 0;
                 // Counts the leading piece types longer than the next bar type; these must go on

@@ -99,7 +99,7 @@ namespace 棒材カット案内人
             MainForm f = Gamen();
             MainD.WariateBous.Add(new MainD.WaBou());
 
-            f.Yomikomi(new SaveFile_Read().Read_File3(path));
+            f.Yomikomi(new SaveFile_Read().Read_File(path));
 
             Assert.Equal("現場A", f.TitleBox.Text);
             Assert.Equal(new object[] { "6000", "1100", "3" }, new[] { f.BouGrid[0, 1].Value, f.BouGrid[1, 1].Value, f.BouGrid[2, 1].Value });
@@ -119,7 +119,7 @@ namespace 棒材カット案内人
             string path = Path.GetTempFileName();
             File.WriteAllText(path, "長さ,本数\r\n1500,3\r\n");
 
-            MainD.ClassMessage m = new SaveFile_Read().Read_File3(path);
+            MainD.ClassMessage m = new SaveFile_Read().Read_File(path);
 
             Assert.True(m.Error);
             Assert.Equal("棒材カット案内人の保存ファイルではありません。", m.Message);
